@@ -24,11 +24,12 @@ namespace AssinadorDesktop.Tests
         {
             var timer = new Timer { Interval = 100 };
             var tiques = 0;
+            var vistas = new HashSet<Form>();
             timer.Tick += (s, e) =>
             {
                 // A window that does not close within half a minute fails the test instead of hanging it.
                 if (++tiques == 300) andamento.Dispose();
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != andamento).ToList())
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != andamento && vistas.Add(f)).ToList())
                 {
                     var texto = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     if (texto == null) { seletor?.Invoke(form); continue; }
@@ -68,6 +69,8 @@ namespace AssinadorDesktop.Tests
     public partial class Assinatura : IDisposable
     {
         public static string Certificados = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Certificados");
+        // Mono reads the user's store folder once per process, so it is set before any certificate is loaded.
+        static readonly string Configuracao = CriarLoja();
         public static X509Certificate2 Valido = new X509Certificate2(Path.Combine(Certificados, "valido.pfx"), "teste");
         public readonly string Pasta = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
