@@ -82,8 +82,8 @@ namespace AssinadorDesktop.Tests
 
         public void Dispose() => Directory.Delete(Pasta, true);
 
-        public static Andamento NaPasta(string pasta, string certificado = "valido.pfx", bool sobrescrever = false) =>
-            new Andamento(false, true, sobrescrever, Path.Combine(Certificados, certificado), "teste", pasta, "", "", "", "");
+        Andamento NaPasta(string certificado = "valido.pfx", bool sobrescrever = false) =>
+            new Andamento(false, true, sobrescrever, Path.Combine(Certificados, certificado), "teste", Pasta, "", "", "", "");
 
         // AssinaXML signs the document before it appends the wrapper, so the signature covers
         // the document without it.
@@ -107,7 +107,7 @@ namespace AssinadorDesktop.Tests
         public void AssinaOsXmlDaPasta()
         {
             File.WriteAllText(Path.Combine(Pasta, "c.txt"), "texto");
-            var execucao = new Execucao(NaPasta(Pasta));
+            var execucao = new Execucao(NaPasta());
 
             Verifica(Path.Combine(Pasta, "a.xml"), Valido);
             Verifica(Path.Combine(Pasta, "b.xml"), Valido);
@@ -121,7 +121,7 @@ namespace AssinadorDesktop.Tests
         [InlineData("btnCancelar")]
         public void BotaoLimpaEFechaAJanela(string botao)
         {
-            var execucao = new Execucao(NaPasta(Pasta), botao);
+            var execucao = new Execucao(NaPasta(), botao);
 
             Assert.Equal("False|False||0/2", execucao.AoFechar);
         }
@@ -130,13 +130,13 @@ namespace AssinadorDesktop.Tests
         public void AssinaturaExistenteSoESubstituidaQuandoPedido()
         {
             var arquivo = Path.Combine(Pasta, "a.xml");
-            new Execucao(NaPasta(Pasta));
+            new Execucao(NaPasta());
             var assinado = File.ReadAllBytes(arquivo);
 
-            new Execucao(NaPasta(Pasta, "outro.pfx"));
+            new Execucao(NaPasta("outro.pfx"));
             Assert.Equal(assinado, File.ReadAllBytes(arquivo));
 
-            new Execucao(NaPasta(Pasta, "outro.pfx", true));
+            new Execucao(NaPasta("outro.pfx", true));
             Verifica(arquivo, new X509Certificate2(Path.Combine(Certificados, "outro.pfx"), "teste"));
         }
     }

@@ -75,8 +75,8 @@ namespace AssinadorDesktop.Tests
             var certificado = new X509Certificate2(Path.Combine(Certificados, arquivo), "teste");
 
             Assert.Equal(mensagem == "", AssinasturaHelper.CertificadoValido(certificado, out var texto));
-            Assert.StartsWith(mensagem == "" ? "" : certificado.Subject + ": " + mensagem, texto);
             if (mensagem == "") Assert.Equal("", texto);
+            else Assert.StartsWith(certificado.Subject + ": " + mensagem, texto);
         }
     }
 }
