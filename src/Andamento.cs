@@ -217,6 +217,7 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
                         msgErro = msgErro + erro + Environment.NewLine + Environment.NewLine;
                     }
                 }
+                MyStore.Close();
 
                 // Rejected certificates are reported all at once, each followed by a blank line,
                 // before the picker opens.
