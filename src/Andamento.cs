@@ -207,7 +207,7 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
                 var msgErro = "";
                 foreach (var item in certs1)
                 {
-                    var cert = AssinasturaHelper.CertificadoValido(item, out string erro);
+                    var cert = AssinaturaHelper.CertificadoValido(item, out string erro);
                     if (cert)
                     {
                         certs.Add(item);

@@ -74,7 +74,7 @@ namespace AssinadorDesktop.Tests
         {
             var certificado = new X509Certificate2(Path.Combine(Certificados, arquivo), "teste");
 
-            Assert.Equal(mensagem == "", AssinasturaHelper.CertificadoValido(certificado, out var texto));
+            Assert.Equal(mensagem == "", AssinaturaHelper.CertificadoValido(certificado, out var texto));
             if (mensagem == "") Assert.Equal("", texto);
             else Assert.StartsWith(certificado.Subject + ": " + mensagem, texto);
         }

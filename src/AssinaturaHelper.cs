@@ -3,7 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace OBDAVIO.EllaLin.AssinadorDesktop
 {
-    public static class AssinasturaHelper
+    public static class AssinaturaHelper
     {
         public static bool CertificadoValido(X509Certificate2 item, out string mensagem)
         {
