@@ -22,14 +22,14 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
         public string FtpSenha { get; set; }
 
 
-        public Andamento(bool _certificadoLocal, bool _caminhoRede, bool _sobrescreveAssinatura, string _certificadoPath, string _certificadoSenha, string _caimhoArquivos, string _ftpHost, string _ftpPorta, string _ftpUsuario, string _ftpSenha)
+        public Andamento(bool _certificadoLocal, bool _caminhoRede, bool _sobrescreveAssinatura, string _certificadoPath, string _certificadoSenha, string _caminhoArquivos, string _ftpHost, string _ftpPorta, string _ftpUsuario, string _ftpSenha)
         {
             CertificadoLocal = _certificadoLocal;
             CaminhoDeRede = _caminhoRede;
             SobrescreverAssinatura = _sobrescreveAssinatura;
             CertificadoDigitalPath = _certificadoPath;
             CertificadoDigitalSenha = _certificadoSenha;
-            CaminhoArquivos = _caimhoArquivos;
+            CaminhoArquivos = _caminhoArquivos;
             if (!string.IsNullOrEmpty(_ftpHost))
             {
                 FtpHost = _ftpHost.Substring(0, _ftpHost.Length - 1) + ":" + _ftpPorta + "/";
