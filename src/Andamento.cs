@@ -202,13 +202,11 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
                 X509Store MyStore = new X509Store("MY", StoreLocation.CurrentUser);
                 MyStore.Open(OpenFlags.OpenExistingOnly);
 
-                var certs1 = MyStore.Certificates;
                 var certs = new X509Certificate2Collection();
                 var msgErro = "";
-                foreach (var item in certs1)
+                foreach (var item in MyStore.Certificates)
                 {
-                    var cert = AssinaturaHelper.CertificadoValido(item, out string erro);
-                    if (cert)
+                    if (AssinaturaHelper.CertificadoValido(item, out string erro))
                     {
                         certs.Add(item);
                     }
