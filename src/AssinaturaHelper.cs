@@ -48,17 +48,17 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
             var Organizacao = "";
             var CpfCNPJ = "";
             // A plain comma split does not handle quoted or escaped commas inside values. A part
-            // without "=" makes GetValue(1) throw.
+            // without "=" makes tempSub[1] throw.
             foreach (var sub in item.Subject.Split(','))
             {
                 var tempSub = sub.Split('=');
-                if (tempSub.GetValue(0).ToString().Trim() == "O")
+                if (tempSub[0].Trim() == "O")
                 {
-                    Organizacao = tempSub.GetValue(1).ToString().Trim();
+                    Organizacao = tempSub[1].Trim();
                 }
-                if (tempSub.GetValue(0).ToString().Trim() == "CN")
+                if (tempSub[0].Trim() == "CN")
                 {
-                    CpfCNPJ = tempSub.GetValue(1).ToString().Trim();
+                    CpfCNPJ = tempSub[1].Trim();
                 }
                 if (!string.IsNullOrEmpty(Organizacao) && !string.IsNullOrEmpty(CpfCNPJ)) break;
             }
@@ -76,7 +76,7 @@ namespace OBDAVIO.EllaLin.AssinadorDesktop
                 // The document is expected as "name:digits" in CN, with 11 digits for a CPF or 14
                 // for a CNPJ. If CN has no colon, the exception is swallowed and the certificate
                 // is accepted.
-                var doc = CpfCNPJ.Split(':')[1].ToString().Trim();
+                var doc = CpfCNPJ.Split(':')[1].Trim();
                 if (doc.Length != 11 && doc.Length != 14)
                 {
                     mensagem = item.Subject + ": O documento associado ao certificado não é um CPF ou um CNPJ válido (" + doc + ").";
